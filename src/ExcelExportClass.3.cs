@@ -1,0 +1,31 @@
+using System;
+using System.Windows.Forms;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using DocumentFormat.OpenXml;
+
+namespace OpenXMLExcelExporter
+{
+    public partial class ExcelExportClass
+    {
+        private void SetPackageProperties(OpenXmlPackage document)
+        {
+            // Creator and LastModifiedBy both take doc.Editor, so the two fields always match.
+            document.PackageProperties.Creator = doc.Editor;
+            document.PackageProperties.Created =
+                new System.Nullable<System.DateTime>(doc.GetCreationDate());
+            document.PackageProperties.Modified =
+                new System.Nullable<System.DateTime>(doc.GetModificationDate());
+            document.PackageProperties.LastModifiedBy = doc.Editor;
+        }        
+
+        /// <summary>
+        /// Converts pixels to EMUs at 9525 per pixel, rounded to a whole unit, e.g. 100 px gives
+        /// 952500.
+        /// </summary>
+        private double bjc_Pixel2EMU(double value)
+        {
+            return Math.Round(value * 9525d);
+        }
+    }
+}
