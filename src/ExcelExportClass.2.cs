@@ -70,7 +70,7 @@ namespace OpenXMLExcelExporter
         {
             // Covers the used range from A1 to the last row and column of the active sheet, e.g.
             // 10 rows by 3 columns gives "A1:C10".
-            string LastCell = CellData.GetCellReference(ActiveSheet.RowCount, ActiveSheet.ColCount);
+            string LastCell = CellData.GetCellReference(ActiveSheet.RowCount - 1, ActiveSheet.ColCount - 1);
             DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimption1 = new DocumentFormat.OpenXml.Spreadsheet.SheetDimension() { Reference = "A1:" + LastCell };
             return sheetDimption1;
         }

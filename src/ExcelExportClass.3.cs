@@ -23,7 +23,7 @@ namespace OpenXMLExcelExporter
         /// Converts pixels to EMUs at 9525 per pixel, rounded to a whole unit, e.g. 100 px gives
         /// 952500.
         /// </summary>
-        private double bjc_Pixel2EMU(double value)
+        private double syteto_Pixel2EMU(double value)
         {
             return Math.Round(value * 9525d);
         }

@@ -89,10 +89,10 @@ namespace OpenXMLExcelExporter
 
                 DrawingsPart drawingsPart = worksheetPart.AddNewPart<DrawingsPart>(ActiveSheet.drawingsPartID);
                 bjc_GenerateDrawingsPartContent(drawingsPart);
-                bjc_writeImagesAndEdits(drawingsPart);
+                syteto_writeImagesAndEdits(drawingsPart);
                 // The 1-based sheet position is passed, matching the SheetId given to this sheet
                 // in the workbook.
-                bjc_writeControls(worksheetPart, worksheet, drawingsPart, i + 1);
+                syteto_writeControls(worksheetPart, worksheet, drawingsPart, i + 1);
             }
 
             WorkbookStylesPart workbookStylesPart1 = workbookPart1.AddNewPart<WorkbookStylesPart>("rId5");
@@ -205,7 +205,7 @@ namespace OpenXMLExcelExporter
                 MSheet sheet = doc.Sheets[i];
                 // The id is stored on the sheet so that CreateParts can add that sheet's worksheet
                 // part under the same relationship id.
-                sheet.sheetID = bjc_getBJCID();
+                sheet.sheetID = syteto_getBJCID();
                 // Unnamed sheets get a numbered fallback name based on their 1-based position,
                 // e.g. the third sheet becomes "Tabelle3".
                 String sheetName = string.IsNullOrEmpty(sheet.Name) ? "Tabelle" + (i + 1).ToString() : sheet.Name;
@@ -291,5 +291,14 @@ namespace OpenXMLExcelExporter
 
         private ExportDocument doc;
         private SheetData comboboxSheetData;
+
+        // Zähler für syteto_getBJCID
+        private int sytetoID = 0;
+        // Index i steht im Styles-Part an Stelle i+1 (Styles, Borders) bzw. i+2 (Fills)
+        private System.Collections.Generic.List<MStyle> usedStyles = new System.Collections.Generic.List<MStyle>();
+        private System.Collections.Generic.List<MFill> usedFills = new System.Collections.Generic.List<MFill>();
+        private System.Collections.Generic.List<MBorder> usedBorders = new System.Collections.Generic.List<MBorder>();
+        private string additionalFilesPath;
+        private string additionalFilesPathRelative;
     }
 }
