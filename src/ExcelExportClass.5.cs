@@ -268,6 +268,66 @@ namespace OpenXMLExcelExporter
 			return fills;
 		}
 
+		private DocFormat.Fonts syteto_writeFonts()
+		{
+			DocFormat.Fonts fonts = new DocFormat.Fonts() { Count = (uint)Math.Max(1, doc.Fonts.Count) };
+			// Style 0 zeigt auf Font 0, deshalb gibt es ohne doc.Fonts eine Standardschrift.
+			if (doc.Fonts.Count == 0)
+				fonts.Append(new DocFormat.Font(new DocFormat.FontSize() { Val = 11D }, new DocFormat.FontName() { Val = "Calibri" }));
+			for (int i = 0; i < doc.Fonts.Count; i++)
+			{
+				MFont fnt = doc.Fonts[i];
+				DocFormat.Font font = new DocFormat.Font();
+				// Das Schema verlangt die Reihenfolge b, i, u, sz, color, name.
+				if ((fnt.Style & FontStyle.Bold) != 0) font.Append(new DocFormat.Bold());
+				if ((fnt.Style & FontStyle.Italic) != 0) font.Append(new DocFormat.Italic());
+				if ((fnt.Style & FontStyle.Underline) != 0) font.Append(new DocFormat.Underline());
+				font.Append(new DocFormat.FontSize() { Val = fnt.Size });
+				// ARGB als Hex, z.B. "FFFF0000"
+				font.Append(new DocFormat.Color() { Rgb = fnt.Color.ToString("X8") });
+				font.Append(new DocFormat.FontName() { Val = fnt.Name });
+				fonts.Append(font);
+			}
+			return fonts;
+		}
+
+		private DocFormat.CellFormats syteto_writeCellFormats()
+		{
+			DocFormat.CellFormats cellFormats = new DocFormat.CellFormats() { Count = (uint)(usedStyles.Count + 1) };
+			// Format 0 ist der Standard, usedStyles[i] steht an Stelle i+1 (siehe syteto_getStyle).
+			cellFormats.Append(new DocFormat.CellFormat() { NumberFormatId = 0U, FontId = 0U, FillId = 0U, BorderId = 0U, FormatId = 0U });
+			for (int i = 0; i < usedStyles.Count; i++)
+			{
+				MStyle style = usedStyles[i];
+				// 8 und 164 sind die in GenerateWorkbookStylesPart1Content angelegten Formate,
+				// 14 und 21 die eingebauten für Datum und Uhrzeit.
+				uint numFmt = 0;
+				switch (style.ValueType)
+				{
+					case MValueType.Currency: numFmt = 8; break;
+					case MValueType.Percent: numFmt = 164; break;
+					case MValueType.Date: numFmt = 14; break;
+					case MValueType.Time: numFmt = 21; break;
+				}
+				DocFormat.CellFormat cf = new DocFormat.CellFormat()
+				{
+					NumberFormatId = numFmt,
+					FontId = (uint)style.Fontindex,
+					FillId = (uint)style.Fillindex,
+					BorderId = (uint)style.Borderindex,
+					FormatId = 0U,
+					ApplyNumberFormat = true,
+					ApplyFont = true,
+					ApplyFill = true,
+					ApplyBorder = true,
+					ApplyAlignment = true
+				};
+				cf.Append(new DocFormat.Alignment() { Horizontal = style.Align });
+				cellFormats.Append(cf);
+			}
+			return cellFormats;
+		}
+
 		private DocFormat.Borders syteto_writeBorders()
 		{
 			int c = usedBorders.Count + 2;

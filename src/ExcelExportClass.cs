@@ -287,6 +287,33 @@ namespace OpenXMLExcelExporter
             comboboxSheetData = sheetData1;
         }
 
+        // Generates content of themePart1: das schlichte Office-Design (Farben, Schriften, Formate).
+        private void GenerateThemePart1Content(ThemePart themePart1)
+        {
+            // Die Formatlisten brauchen je mindestens drei Einträge.
+            string fill = "<a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill>";
+            string fills = fill + fill + fill;
+            string line = "<a:ln w=\"9525\">" + fill + "</a:ln>";
+            string effect = "<a:effectStyle><a:effectLst/></a:effectStyle>";
+            string fonts = "<a:ea typeface=\"\"/><a:cs typeface=\"\"/>";
+            themePart1.Theme = new DocumentFormat.OpenXml.Drawing.Theme(
+                "<a:theme xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" name=\"Office\"><a:themeElements>" +
+                "<a:clrScheme name=\"Office\">" +
+                "<a:dk1><a:sysClr val=\"windowText\" lastClr=\"000000\"/></a:dk1><a:lt1><a:sysClr val=\"window\" lastClr=\"FFFFFF\"/></a:lt1>" +
+                "<a:dk2><a:srgbClr val=\"1F497D\"/></a:dk2><a:lt2><a:srgbClr val=\"EEECE1\"/></a:lt2>" +
+                "<a:accent1><a:srgbClr val=\"4F81BD\"/></a:accent1><a:accent2><a:srgbClr val=\"C0504D\"/></a:accent2>" +
+                "<a:accent3><a:srgbClr val=\"9BBB59\"/></a:accent3><a:accent4><a:srgbClr val=\"8064A2\"/></a:accent4>" +
+                "<a:accent5><a:srgbClr val=\"4BACC6\"/></a:accent5><a:accent6><a:srgbClr val=\"F79646\"/></a:accent6>" +
+                "<a:hlink><a:srgbClr val=\"0000FF\"/></a:hlink><a:folHlink><a:srgbClr val=\"800080\"/></a:folHlink></a:clrScheme>" +
+                "<a:fontScheme name=\"Office\"><a:majorFont><a:latin typeface=\"Cambria\"/>" + fonts + "</a:majorFont>" +
+                "<a:minorFont><a:latin typeface=\"Calibri\"/>" + fonts + "</a:minorFont></a:fontScheme>" +
+                "<a:fmtScheme name=\"Office\"><a:fillStyleLst>" + fills + "</a:fillStyleLst>" +
+                "<a:lnStyleLst>" + line + line + line + "</a:lnStyleLst>" +
+                "<a:effectStyleLst>" + effect + effect + effect + "</a:effectStyleLst>" +
+                "<a:bgFillStyleLst>" + fills + "</a:bgFillStyleLst></a:fmtScheme>" +
+                "</a:themeElements></a:theme>");
+        }
+
         MSheet ActiveSheet = null;
 
         private ExportDocument doc;
