@@ -75,6 +75,34 @@ namespace OpenXMLExcelExporter
             return sheetDimption1;
         }
 
+        // Ein Hyperlink je HREF-Zelle mit Ziel; das Ziel steht in Value.Formula.
+        private DocumentFormat.OpenXml.Spreadsheet.Hyperlinks syteto_writeHyperlinks()
+        {
+            DocumentFormat.OpenXml.Spreadsheet.Hyperlinks hyperlinks1 = new DocumentFormat.OpenXml.Spreadsheet.Hyperlinks();
+            usedHyperlinks.Clear();
+            for (int r = 0; r < ActiveSheet.RowCount; r++)
+            {
+                for (int c = 0; c < ActiveSheet.ColCount; c++)
+                {
+                    CellData data = ActiveSheet.Data(r, c);
+                    if (data.Value != null && data.Value.ValueType == MValueType.HREF && !string.IsNullOrEmpty(data.Value.Formula))
+                    {
+                        string id = syteto_getBJCID();
+                        usedHyperlinks.Add(id, data.Value.Formula);
+                        hyperlinks1.Append(new DocumentFormat.OpenXml.Spreadsheet.Hyperlink() { Reference = CellData.GetCellReference(r, c), Id = id });
+                    }
+                }
+            }
+            return hyperlinks1;
+        }
+
+        // Legt zu jedem Hyperlink aus syteto_writeHyperlinks die externe Relationship an.
+        private void syteto_addHyperlinks(DocumentFormat.OpenXml.Packaging.WorksheetPart worksheetPart)
+        {
+            foreach (KeyValuePair<string, string> link in usedHyperlinks)
+                worksheetPart.AddHyperlinkRelationship(new Uri(link.Value, UriKind.RelativeOrAbsolute), true, link.Key);
+        }
+
         /// <summary>
         /// Builds the styles part. Cell formats refer to fonts, fills, borders and number formats
         /// by their index, so those lists must stay in step with the cell formats that use them.

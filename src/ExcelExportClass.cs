@@ -325,6 +325,8 @@ namespace OpenXMLExcelExporter
         private System.Collections.Generic.List<MStyle> usedStyles = new System.Collections.Generic.List<MStyle>();
         private System.Collections.Generic.List<MFill> usedFills = new System.Collections.Generic.List<MFill>();
         private System.Collections.Generic.List<MBorder> usedBorders = new System.Collections.Generic.List<MBorder>();
+        // Relationship-ID und Ziel der Links des aktiven Blattes (syteto_writeHyperlinks)
+        private System.Collections.Generic.Dictionary<string, string> usedHyperlinks = new System.Collections.Generic.Dictionary<string, string>();
         private string additionalFilesPath;
         private string additionalFilesPathRelative;
     }
