@@ -196,6 +196,47 @@ namespace OpenXMLExcelExporter
 			file.Close();
 		}
 
+		/// <summary>
+		/// Legt die Zeichnung des aktiven Blattes an: ein Bild je MImageItem, verankert an seiner
+		/// Zelle. Das Blip verweist auf img.exportID, unter der syteto_writeCellImages die Bilddaten
+		/// ablegt.
+		/// </summary>
+		void bjc_GenerateDrawingsPartContent(DrawingsPart drawingsPart)
+		{
+			DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing wsd = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
+			uint picId = 0;
+			for (int ri = 0; ri < ActiveSheet.RowCount; ri++)
+			{
+				for (int ci = 0; ci < ActiveSheet.ColCount; ci++)
+				{
+					CellData cell = ActiveSheet.Data(ri, ci);
+					for (int ii = 0; ii < cell.Images.Count; ii++)
+					{
+						MImageItem img = cell.Images[ii];
+						if (string.IsNullOrEmpty(img.exportID))
+						{
+							img.exportID = syteto_getBJCID();
+						}
+						picId++;
+						DocumentFormat.OpenXml.Drawing.Spreadsheet.OneCellAnchor oca = syteto_getOneCellAnchor(img, ri, ci);
+						DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture pic = new DocumentFormat.OpenXml.Drawing.Spreadsheet.Picture(
+							new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureProperties(
+								new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualDrawingProperties() { Id = picId, Name = "Bild " + picId.ToString() },
+								new DocumentFormat.OpenXml.Drawing.Spreadsheet.NonVisualPictureDrawingProperties()),
+							new DocumentFormat.OpenXml.Drawing.Spreadsheet.BlipFill(
+								new DocumentFormat.OpenXml.Drawing.Blip() { Embed = img.exportID },
+								new DocumentFormat.OpenXml.Drawing.Stretch(new DocumentFormat.OpenXml.Drawing.FillRectangle())),
+							new DocumentFormat.OpenXml.Drawing.Spreadsheet.ShapeProperties(
+								new DocumentFormat.OpenXml.Drawing.PresetGeometry(new DocumentFormat.OpenXml.Drawing.AdjustValueList()) { Preset = DocumentFormat.OpenXml.Drawing.ShapeTypeValues.Rectangle }));
+						oca.Append(pic);
+						oca.Append(new DocumentFormat.OpenXml.Drawing.Spreadsheet.ClientData());
+						wsd.Append(oca);
+					}
+				}
+			}
+			drawingsPart.WorksheetDrawing = wsd;
+		}
+
 		private List<MergeCell> syteto_mergeCells()
 		{
 			List<MergeCell> mergedCells = new List<MergeCell>();
