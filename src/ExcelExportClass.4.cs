@@ -465,6 +465,15 @@ namespace OpenXMLExcelExporter{
             }
           }
 
+          if (data.Edits != null)
+          {
+            for (int i = 0; i < data.Edits.Count; i++)
+            {
+              MEditItem ed = data.Edits[i];
+              sRG += this.syteto_writeCellEdit(data, worksheetpart, ed, row, col);
+            }
+          }
+
         }//next col
       }//nect row
 
@@ -607,7 +616,7 @@ namespace OpenXMLExcelExporter{
       }
       // The range is absolute, so the drop-down keeps pointing at the list sheet wherever the
       // control sits.
-      srcRange = "Auswahllisten!$A$" + (maxIdx + 1).ToString() + ":$A$" + (maxIdx + items.Length + 1).ToString();
+      srcRange = "Auswahllisten!$A$" + (maxIdx + 1).ToString() + ":$A$" + (maxIdx + items.Length).ToString();
     }
                 
 
