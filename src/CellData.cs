@@ -19,7 +19,7 @@ namespace OpenXMLExcelExporter
         public MCellValue Value;
         public DocumentFormat.OpenXml.Spreadsheet.HorizontalAlignmentValues Align = DocumentFormat.OpenXml.Spreadsheet.HorizontalAlignmentValues.General;
         public MBorder Border;
-        // ARGB; Transparent heißt keine Füllung
+        // ARGB, bei ExportDocument.DelphiColorRGBFormat BGR
         public int Background = System.Drawing.Color.Transparent.ToArgb();
         public int MergedRows;
         public int MergedCols;
