@@ -526,8 +526,8 @@ namespace OpenXMLExcelExporter{
 
       // The VML anchor order is: left column, left offset, top row, top offset, right column,
       // right offset, bottom row, bottom offset. The offsets are pixels within those cells.
-      return col.ToString() + ", " + ox.ToString() + ", " + row.ToString() + ", " + oy.ToString() + ", " + c2 .ToString()+ ", "
-        + ox2.ToString() + ", " + r2.ToString() + ", " + oy2.ToString();
+      return col.ToString() + ", " + ox.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + row.ToString() + ", " + oy.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + c2 .ToString()+ ", "
+        + ox2.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + r2.ToString() + ", " + oy2.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private string syteto_writeCellCombobox(CellData data, DocumentFormat.OpenXml.Packaging.WorksheetPart worksheetpart, MComboboxValue cb, int row, int col)
@@ -633,7 +633,7 @@ namespace OpenXMLExcelExporter{
   strokecolor=""windowText [64]"" o:insetmode=""auto"">
   <o:lock v:ext=""edit"" rotation=""t""/>
   <v:textbox style='mso-direction-alt:auto' o:singleclick=""f"">
-   <div style='text-align:left'><"+font+">"+ed.Text+@"</font></div>
+   <div style='text-align:left'><"+font+">"+System.Security.SecurityElement.Escape(ed.Text)+@"</font></div>
   </v:textbox>
   <x:ClientData ObjectType=""Label"">
    <x:Anchor>
@@ -655,7 +655,7 @@ namespace OpenXMLExcelExporter{
   strokecolor=""windowText [64]"" o:insetmode=""auto"">
   <o:lock v:ext=""edit"" rotation=""t""/>
   <v:textbox style='mso-direction-alt:auto' o:singleclick=""f"">
-   <div style='text-align:left'><" + font + ">" + lab.Text + @"</font></div>
+   <div style='text-align:left'><" + font + ">" + System.Security.SecurityElement.Escape(lab.Text) + @"</font></div>
   </v:textbox>
   <x:ClientData ObjectType=""Label"">
    <x:Anchor>

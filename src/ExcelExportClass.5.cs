@@ -63,19 +63,19 @@ namespace OpenXMLExcelExporter
 			// Anchor order follows the VML ClientData layout: start column, x offset, start row, y
 			// offset, end column, x offset, end row, y offset. Offsets are measured from the left
 			// or top edge of that cell.
-			string anchor = grp.col_start.ToString() +","+grp.dx_col_start.ToString()+","+grp.row_start.ToString() +","+
-				grp.dy_row_start.ToString() +","+grp.col_end.ToString() +","+
-				grp.dx_col_end.ToString()+","+grp.row_end.ToString() +","+
-				grp.dy_row_end.ToString();
-			// The XML is built by string concatenation, so the caption goes into the markup as it
-			// stands. The fixed margin and size values in the style attribute are not derived from
+			string anchor = grp.col_start.ToString() +","+grp.dx_col_start.ToString(System.Globalization.CultureInfo.InvariantCulture)+","+grp.row_start.ToString() +","+
+				grp.dy_row_start.ToString(System.Globalization.CultureInfo.InvariantCulture) +","+grp.col_end.ToString() +","+
+				grp.dx_col_end.ToString(System.Globalization.CultureInfo.InvariantCulture)+","+grp.row_end.ToString() +","+
+				grp.dy_row_end.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			// The XML is built by string concatenation, so the caption is escaped before it goes
+			// into the markup. The fixed margin and size values in the style attribute are not derived from
 			// the group; the Anchor element carries the real position.
 			string str = "<v:shape id=\""+syteto_getBJCID()+@""" type=""#_x0000_t201"" style='position:absolute;
   margin-left:93pt;margin-top:32.25pt;width:166.5pt;height:77.25pt;z-index:1;
   mso-wrap-style:tight' filled=""f"" strokecolor=""windowText [64]"" o:insetmode=""auto"">
   <o:lock v:ext=""edit"" rotation=""t""/>
   <v:textbox style='mso-direction-alt:auto' o:singleclick=""f"">
-   <div style='text-align:left'><font face=""Tahoma"" size=""160"" color=""auto"">"+grp.Caption+@"</font></div>
+   <div style='text-align:left'><font face=""Tahoma"" size=""160"" color=""auto"">"+System.Security.SecurityElement.Escape(grp.Caption)+@"</font></div>
   </v:textbox>
   <x:ClientData ObjectType=""GBox"">
    <x:SizeWithCells/>
@@ -101,7 +101,7 @@ namespace OpenXMLExcelExporter
   <v:path shadowok=""t"" strokeok=""t"" fillok=""t""/>
   <o:lock v:ext=""edit"" rotation=""t""/>
   <v:textbox style='mso-direction-alt:auto' o:singleclick=""f"">
-   <div style='text-align:left'><"+fontstr+">"+rb.Caption+@"</font></div>
+   <div style='text-align:left'><"+fontstr+">"+System.Security.SecurityElement.Escape(rb.Caption)+@"</font></div>
   </v:textbox>
   <x:ClientData ObjectType=""Radio"">
    <x:SizeWithCells/>
@@ -148,7 +148,7 @@ namespace OpenXMLExcelExporter
   <v:path shadowok=""t"" strokeok=""t"" fillok=""t""/>
   <o:lock v:ext=""edit"" rotation=""t""/>
   <v:textbox style='mso-direction-alt:auto' o:singleclick=""f"">
-   <div style='text-align:left'><"+fontstr+">"+cb.Caption+@"</font></div>
+   <div style='text-align:left'><"+fontstr+">"+System.Security.SecurityElement.Escape(cb.Caption)+@"</font></div>
   </v:textbox>
   <x:ClientData ObjectType=""Checkbox"">
    <x:SizeWithCells/>

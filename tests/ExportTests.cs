@@ -130,11 +130,11 @@ public class ExportTests
     static MSheet ControlsSheet()
     {
         MSheet sheet = NewSheet("Formular", 3, 2, 150, 30);
-        sheet.Data(0, 0).Checkboxes.Add(new MCheckboxValue() { Caption = "Geprüft", Checked = true, Width = 100, Height = 20 });
-        sheet.Data(1, 1).Radiobuttons.Add(new MRadiobuttonValue() { Caption = "Eins", Checked = true, GroupID = 1, GroupName = "Gruppe", OffsetX = 10, Width = 100, Height = 20 });
-        sheet.Data(2, 1).Radiobuttons.Add(new MRadiobuttonValue() { Caption = "Zwei", GroupID = 1, GroupName = "Gruppe", OffsetX = 10, Width = 100, Height = 20 });
-        sheet.Data(1, 0).Labels.Add(new MLabelItem() { Text = "Name:", Width = 100, Height = 20 });
-        sheet.Data(2, 0).Edits.Add(new MEditItem() { Text = "frei", Width = 100, Height = 20 });
+        sheet.Data(0, 0).Checkboxes.Add(new MCheckboxValue() { Caption = "Geprüft & <ok>", Checked = true, Width = 100, Height = 20 });
+        sheet.Data(1, 1).Radiobuttons.Add(new MRadiobuttonValue() { Caption = "<Eins>", Checked = true, GroupID = 1, GroupName = "Gruppe & Co", OffsetX = 10, Width = 100, Height = 20 });
+        sheet.Data(2, 1).Radiobuttons.Add(new MRadiobuttonValue() { Caption = "Zwei", GroupID = 1, GroupName = "Gruppe & Co", OffsetX = 10, Width = 100, Height = 20 });
+        sheet.Data(1, 0).Labels.Add(new MLabelItem() { Text = "Name <&>:", Width = 100, Height = 20 });
+        sheet.Data(2, 0).Edits.Add(new MEditItem() { Text = "frei & leer", Width = 100, Height = 20 });
         return sheet;
     }
 
@@ -323,18 +323,34 @@ public class ExportTests
     [Fact]
     public void ControlsLandInTheSheetsVml()
     {
-        using (SpreadsheetDocument d = Export(NewDocument(ControlsSheet())))
+        MSheet sheet = ControlsSheet();
+        // Half pixels give fractional offsets, which a German culture would write with a comma.
+        sheet.ColWidths[0] = 150.5;
+        sheet.Data(2, 0).Edits[0].OffsetX = 160;
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
         {
-            List<XElement> shapes = VmlShapes(SheetPart(d, "Formular"));
-            XElement checkbox = shapes.Single(s => ObjectType(s) == "Checkbox");
-            Assert.Equal("1", ClientData(checkbox, "Checked"));
-            Assert.Contains("Geprüft", checkbox.Value);
-            Assert.Equal(new[] { "1", "0" }, shapes.Where(s => ObjectType(s) == "Radio").Select(s => ClientData(s, "Checked")));
-            // The group box reaches from 10 px into B2 to 110 px into B3, 20 px down.
-            XElement box = shapes.Single(s => ObjectType(s) == "GBox");
-            Assert.Equal("1,10,1,0,1,110,2,20", ClientData(box, "Anchor").Trim());
-            Assert.Contains("Gruppe", box.Value);
-            Assert.Equal(new[] { "Name:", "frei" }, shapes.Where(s => ObjectType(s) == "Label").Select(s => s.Element(V + "textbox").Value.Trim()));
+            using (SpreadsheetDocument d = Export(NewDocument(sheet)))
+            {
+                List<XElement> shapes = VmlShapes(SheetPart(d, "Formular"));
+                XElement checkbox = shapes.Single(s => ObjectType(s) == "Checkbox");
+                Assert.Equal("1", ClientData(checkbox, "Checked"));
+                Assert.Contains("Geprüft & <ok>", checkbox.Value);
+                Assert.Equal(new[] { "1", "0" }, shapes.Where(s => ObjectType(s) == "Radio").Select(s => ClientData(s, "Checked")));
+                Assert.Contains("<Eins>", shapes.First(s => ObjectType(s) == "Radio").Value);
+                // The group box reaches from 10 px into B2 to 110 px into B3, 20 px down.
+                XElement box = shapes.Single(s => ObjectType(s) == "GBox");
+                Assert.Equal("1,10,1,0,1,110,2,20", ClientData(box, "Anchor").Trim());
+                Assert.Contains("Gruppe & Co", box.Value);
+                Assert.Equal(new[] { "Name <&>:", "frei & leer" }, shapes.Where(s => ObjectType(s) == "Label").Select(s => s.Element(V + "textbox").Value.Trim()));
+                // 160 px past a column of 150.5 px: 9.5 px into B3.
+                Assert.Equal("1, 9.5, 2, 0, 1, 109.5, 2, 20", ClientData(shapes.Last(s => ObjectType(s) == "Label"), "Anchor").Trim());
+            }
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
         }
     }
 
