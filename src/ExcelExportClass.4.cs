@@ -263,6 +263,10 @@ namespace OpenXMLExcelExporter{
       //Background ist im BGRA Format der Workbook-Editor Farbe. Bei Alpha = 0 ist die Hintergrundfarbe nicht definiert 
       //Da die Farbe im BGRA Format vorliegt, müssen Byte 1 und 2 getauscht werden ...  
       System.Drawing.Color hg = System.Drawing.Color.FromArgb(data.Background);
+      int t = System.Drawing.Color.Transparent.ToArgb();
+      // Only an exact Transparent value maps to fill 0, which means no fill. It is checked
+      // before alpha is forced to 255 below.
+      if (data.Background == t) return 0;
       // This overwrites data.Background on the cell itself. Later readers see the converted,
       // opaque value.
       if (doc.DelphiColorRGBFormat)
@@ -275,10 +279,6 @@ namespace OpenXMLExcelExporter{
         // transparent.
         data.Background = System.Drawing.Color.FromArgb(255, hg).ToArgb();
       }
-      
-      int t = System.Drawing.Color.Transparent.ToArgb();
-      // Only an exact Transparent value maps to fill 0, which means no fill.
-      if (data.Background == t) return 0;
 
       for (int i = 0; i < usedFills.Count; i++)
       {

@@ -372,7 +372,7 @@ namespace OpenXMLExcelExporter
 		private DocFormat.Borders syteto_writeBorders()
 		{
 			int c = usedBorders.Count + 2;
-			DocFormat.Borders borders = new DocFormat.Borders() { Count = (uint)c };
+			DocFormat.Borders borders = new DocFormat.Borders() { Count = (uint)(c - 1) };
 
 			// The first border entry is the empty default border, with every side present but
 			// unstyled.
