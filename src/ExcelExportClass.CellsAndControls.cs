@@ -1,31 +1,9 @@
 using System;
-using System.Text;
-using System.Drawing;
-using System.IO;
-using System.Windows.Forms;
 using System.Collections.Generic;
 
 using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Packaging;
-using Ap = DocumentFormat.OpenXml.ExtendedProperties;
-using Drawing = DocumentFormat.OpenXml.Drawing;
-using Office2010Excel = DocumentFormat.OpenXml.Office2010.Excel;
-using x = DocumentFormat.OpenXml.Spreadsheet;
-using xd = DocumentFormat.OpenXml.VariantTypes;
-using xdr = DocumentFormat.OpenXml.Drawing.Spreadsheet;
-using vt = DocumentFormat.OpenXml.VariantTypes;
 using DocumentFormat.OpenXml.Spreadsheet;
-using DocumentFormat.OpenXml.Drawing.Charts;
-using A = DocumentFormat.OpenXml.Drawing;
-using Office2010ExcelDrawing = DocumentFormat.OpenXml.Office2010.Drawing;
 using System.Xml;
-using W = DocumentFormat.OpenXml.Wordprocessing;
-using A1 = DocumentFormat.OpenXml.Drawing;
-using C = DocumentFormat.OpenXml.Drawing.Charts;
-using DW = DocumentFormat.OpenXml.Drawing.Wordprocessing;
-using MAIN = DocumentFormat.OpenXml.Drawing;
-using VML = DocumentFormat.OpenXml.Vml;
-using OVML = DocumentFormat.OpenXml.Vml.Office;  
 
 namespace OpenXMLExcelExporter{
   public partial class ExcelExportClass{

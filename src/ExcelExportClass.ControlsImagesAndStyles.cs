@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
-using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Spreadsheet;
-using System.Drawing;
 using System.IO;
-using System.Security.Cryptography;
 using DocFormat = DocumentFormat.OpenXml.Spreadsheet;
-using OfficePackage = DocumentFormat.OpenXml.Packaging;
 using FontStyle = System.Drawing.FontStyle;
 using Color = System.Drawing.Color;
-using System.Windows;
 using DocumentFormat.OpenXml.Packaging;
-using System.Windows.Forms;
 
 namespace OpenXMLExcelExporter
 {

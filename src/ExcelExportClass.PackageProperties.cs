@@ -1,8 +1,5 @@
 using System;
-using System.Windows.Forms;
 using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Spreadsheet;
-using DocumentFormat.OpenXml;
 
 namespace OpenXMLExcelExporter
 {

@@ -1,12 +1,7 @@
 using System;
-using System.Linq;
-using System.Drawing;
 using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Office2010.Excel;
-using DocumentFormat.OpenXml.Office2013.Excel;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using System.Windows.Forms;
 
 namespace OpenXMLExcelExporter
 {
