@@ -466,13 +466,13 @@ namespace OpenXMLExcelExporter{
       worksheet.Append(ld);
     }
 
-    string syteto_getAnchorString(MCellControl cb, int row, int col)
+    string syteto_getAnchorString(MCellControl ctrl, int row, int col)
     {
-      double ox = cb.OffsetX;
-      double oy = cb.OffsetY;
+      double ox = ctrl.OffsetX;
+      double oy = ctrl.OffsetY;
       // The far corner is taken from the original offsets before ox and oy are reduced below.
-      double ox2 = cb.Width + ox;
-      double oy2 = cb.Height + oy;
+      double ox2 = ctrl.Width + ox;
+      double oy2 = ctrl.Height + oy;
 
       // r2 and c2 start from the original cell. They must be set before the first two loops change
       // row and col.
@@ -531,10 +531,10 @@ namespace OpenXMLExcelExporter{
         //Dabei ist die postion in Pixeln angegeben, der Spalte und (der Offset), bzw der Zelle und vom Offset im Pixel auszurechnen.
         //Da die Zelle eine bestimmte Größe hat kann es sogein, dass die ComboBox über mehrere Zellenbereiche geht.
 
-        string linkRange, selected;
+        string sel, anchor;
         // Sel is 1-based, so SelectedIndex 0 becomes 1.
-        linkRange = (cb.SelectedIndex + 1).ToString();
-        selected = syteto_getAnchorString(cb, row, col);
+        sel = (cb.SelectedIndex + 1).ToString();
+        anchor = syteto_getAnchorString(cb, row, col);
         string xml= @"<v:shape id=""" + syteto_getBJCID() + @""" type=""#_x0000_t201"" style='position:absolute;
   margin-left:0pt;margin-top:0pt;width:0pt;height:0pt;z-index:1'
   stroked=""f"" strokecolor=""windowText [64]"" o:insetmode=""auto"">
@@ -542,7 +542,7 @@ namespace OpenXMLExcelExporter{
   <x:ClientData ObjectType=""Drop"">
    <x:SizeWithCells/>
    <x:Anchor>
-    "+selected+@"</x:Anchor>
+    "+anchor+@"</x:Anchor>
    <x:AutoLine>False</x:AutoLine>
   <x:Val>0</x:Val>
    <x:Min>0</x:Min>
@@ -551,7 +551,7 @@ namespace OpenXMLExcelExporter{
    <x:Page>3</x:Page>
    <x:Dx>16</x:Dx>
    <x:FmlaRange>"+srcRange+@"</x:FmlaRange>
-   <x:Sel>"+linkRange+@"</x:Sel>
+   <x:Sel>"+sel+@"</x:Sel>
    <x:NoThreeD2/>
    <x:SelType>Single</x:SelType>
    <x:LCT>Normal</x:LCT>
@@ -602,7 +602,7 @@ namespace OpenXMLExcelExporter{
     
         private string syteto_writeCellEdit(CellData data, DocumentFormat.OpenXml.Packaging.WorksheetPart worksheetpart, MEditItem ed, int row, int col)
         {
-        string selected = this.syteto_getAnchorString(ed, row, col);
+        string anchor = this.syteto_getAnchorString(ed, row, col);
         string font = syteto_getFontStr(ed);
         // The margins in the style are fixed. The actual position comes from the Anchor.
         string xml = @"<v:shape id=""" + syteto_getBJCID() + @""" type=""#_x0000_t201"" style='position:absolute;
@@ -615,7 +615,7 @@ namespace OpenXMLExcelExporter{
   </v:textbox>
   <x:ClientData ObjectType=""Label"">
    <x:Anchor>
-"+selected+@"</x:Anchor>
+"+anchor+@"</x:Anchor>
    <x:AutoFill>False</x:AutoFill>
    <x:AutoLine>False</x:AutoLine>
   </x:ClientData>
@@ -625,7 +625,7 @@ namespace OpenXMLExcelExporter{
 
       private string syteto_writeCellLabel(CellData data, DocumentFormat.OpenXml.Packaging.WorksheetPart worksheetpart, MLabelItem lab, int row, int col)
       {
-        string selected = this.syteto_getAnchorString(lab, row, col);
+        string anchor = this.syteto_getAnchorString(lab, row, col);
         string font = syteto_getFontStr(lab);
         string xml = @"<v:shape id=""" + syteto_getBJCID() + @""" type=""#_x0000_t201"" style='position:absolute;
   margin-left:93pt;margin-top:23.25pt;width:97.5pt;height:19.5pt;z-index:1;
@@ -637,7 +637,7 @@ namespace OpenXMLExcelExporter{
   </v:textbox>
   <x:ClientData ObjectType=""Label"">
    <x:Anchor>
-" + selected + @"</x:Anchor>
+" + anchor + @"</x:Anchor>
    <x:AutoFill>False</x:AutoFill>
    <x:AutoLine>False</x:AutoLine>
   </x:ClientData>

@@ -132,7 +132,7 @@ namespace OpenXMLExcelExporter
 		string syteto_writeCellCheckbox(CellData data, WorksheetPart worksheetpart, MCheckboxValue cb, int row, int col)
 		{
 			string chk = (cb.Checked)?"1":"0";
-			string anch = syteto_getAnchorString(cb,  row,  col);
+			string anchor = syteto_getAnchorString(cb,  row,  col);
 			string fontstr = syteto_getFontStr(cb);
 
 			string str = "<v:shape id=\""+syteto_getBJCID()+@""" type=""#_x0000_t201"" style='position:absolute;
@@ -147,7 +147,7 @@ namespace OpenXMLExcelExporter
   <x:ClientData ObjectType=""Checkbox"">
    <x:SizeWithCells/>
    <x:Anchor>
-    "+anch+@"</x:Anchor>
+    "+anchor+@"</x:Anchor>
    <x:AutoFill>False</x:AutoFill>
    <x:AutoLine>False</x:AutoLine>
    <x:TextVAlign>Center</x:TextVAlign>
@@ -158,7 +158,7 @@ namespace OpenXMLExcelExporter
 ";
 			return str;
 		}
-		void syteto_writeImagesAndEdits(DrawingsPart drawingsPart)
+		void syteto_writeImages(DrawingsPart drawingsPart)
 		{
 			for (int ri = 0; ri < ActiveSheet.RowCount; ri++)
 			{

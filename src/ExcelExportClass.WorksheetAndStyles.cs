@@ -19,7 +19,7 @@ namespace OpenXMLExcelExporter
             // references.
             worksheet3.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 
-            DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimption1 = syteto_getSheetDimension();
+            DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimension1 = syteto_getSheetDimension();
             DocumentFormat.OpenXml.Spreadsheet.SheetViews sheetViews1 = new DocumentFormat.OpenXml.Spreadsheet.SheetViews();
             DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { TabSelected = true, WorkbookViewId = (UInt32Value)0U };
             sheetViews1.Append(sheetView1);
@@ -31,7 +31,7 @@ namespace OpenXMLExcelExporter
             // part, so the drawings part has to be created before this runs.
             DocumentFormat.OpenXml.Spreadsheet.Drawing drawing1 = new DocumentFormat.OpenXml.Spreadsheet.Drawing() { Id = ActiveSheet.drawingsPartID };
 
-            worksheet3.Append(sheetDimption1);
+            worksheet3.Append(sheetDimension1);
             worksheet3.Append(sheetViews1);
             worksheet3.Append(sheetFormatProperties1);
             worksheet3.Append(syteto_setColumns());
@@ -70,8 +70,7 @@ namespace OpenXMLExcelExporter
             // Covers the used range from A1 to the last row and column of the active sheet, e.g.
             // 10 rows by 3 columns gives "A1:C10".
             string LastCell = CellData.GetCellReference(ActiveSheet.RowCount - 1, ActiveSheet.ColCount - 1);
-            DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimption1 = new DocumentFormat.OpenXml.Spreadsheet.SheetDimension() { Reference = "A1:" + LastCell };
-            return sheetDimption1;
+            return new DocumentFormat.OpenXml.Spreadsheet.SheetDimension() { Reference = "A1:" + LastCell };
         }
 
         // Ein Hyperlink je HREF-Zelle mit Ziel; das Ziel steht in Value.Formula.

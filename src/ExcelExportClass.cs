@@ -56,8 +56,8 @@ namespace OpenXMLExcelExporter
 
             // The part under "rId3" is an empty placeholder sheet; the workbook's sheet list never
             // refers to "rId3", so it is not listed as a visible sheet.
-            WorksheetPart worksheetPart3 = workbookPart1.AddNewPart<WorksheetPart>("rId3");
-            GenerateWorksheetPart1Content(worksheetPart3);
+            WorksheetPart worksheetPart1 = workbookPart1.AddNewPart<WorksheetPart>("rId3");
+            GenerateWorksheetPart1Content(worksheetPart1);
 
             // This part must be added under "rId2" because the choice-list sheet entry in the
             // workbook refers to that id. It is added even when no dropdowns exist, but it is then
@@ -84,7 +84,7 @@ namespace OpenXMLExcelExporter
 
                 DrawingsPart drawingsPart = worksheetPart.AddNewPart<DrawingsPart>(ActiveSheet.drawingsPartID);
                 bjc_GenerateDrawingsPartContent(drawingsPart);
-                syteto_writeImagesAndEdits(drawingsPart);
+                syteto_writeImages(drawingsPart);
                 // The 1-based sheet position is passed, matching the SheetId given to this sheet
                 // in the workbook.
                 syteto_writeControls(worksheetPart, worksheet, drawingsPart, i + 1);
