@@ -284,10 +284,8 @@ namespace OpenXMLExcelExporter
 				var newpf = new PatternFill() { PatternType = PatternValues.Solid };
 
 
-				Color fore = Color.FromArgb(usedFills[i].Foreground);
 				Color back = Color.FromArgb(usedFills[i].Background);
 				// The colour is written as an ARGB hex string, so opaque red gives "FFFF0000".
-				string color1 = fore.A.ToString("X2") + fore.R.ToString("X2") + fore.G.ToString("X2") + fore.B.ToString("X2");
 				string color2 = back.A.ToString("X2") + back.R.ToString("X2") + back.G.ToString("X2") + back.B.ToString("X2");
 
 				var fgColor = new ForegroundColor() { Rgb = color2 };

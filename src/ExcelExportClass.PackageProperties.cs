@@ -9,10 +9,8 @@ namespace OpenXMLExcelExporter
         {
             // Creator and LastModifiedBy both take doc.Editor, so the two fields always match.
             document.PackageProperties.Creator = doc.Editor;
-            document.PackageProperties.Created =
-                new System.Nullable<System.DateTime>(doc.GetCreationDate());
-            document.PackageProperties.Modified =
-                new System.Nullable<System.DateTime>(doc.GetModificationDate());
+            document.PackageProperties.Created = doc.GetCreationDate();
+            document.PackageProperties.Modified = doc.GetModificationDate();
             document.PackageProperties.LastModifiedBy = doc.Editor;
         }        
 

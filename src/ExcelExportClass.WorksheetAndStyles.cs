@@ -21,9 +21,9 @@ namespace OpenXMLExcelExporter
 
             DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimension1 = syteto_getSheetDimension();
             DocumentFormat.OpenXml.Spreadsheet.SheetViews sheetViews1 = new DocumentFormat.OpenXml.Spreadsheet.SheetViews();
-            DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { TabSelected = true, WorkbookViewId = (UInt32Value)0U };
+            DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { TabSelected = true, WorkbookViewId = 0U };
             sheetViews1.Append(sheetView1);
-            DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties sheetFormatProperties1 = new DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties() { BaseColumnWidth = (UInt32Value)10U, DefaultRowHeight = 15D };
+            DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties sheetFormatProperties1 = new DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties() { BaseColumnWidth = 10U, DefaultRowHeight = 15D };
             DocumentFormat.OpenXml.Spreadsheet.SheetData sheetData1 = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
             // Top and bottom are 0.787401575 inch, which is 2 cm; left and right are 0.7 inch.
             DocumentFormat.OpenXml.Spreadsheet.PageMargins pageMargins1 = new DocumentFormat.OpenXml.Spreadsheet.PageMargins() { Left = 0.7D, Right = 0.7D, Top = 0.787401575D, Bottom = 0.787401575D, Header = 0.3D, Footer = 0.3D };
@@ -110,12 +110,12 @@ namespace OpenXMLExcelExporter
             DocumentFormat.OpenXml.Spreadsheet.Stylesheet stylesheet1 = new DocumentFormat.OpenXml.Spreadsheet.Stylesheet();
 
             //NumberingFormats
-            DocumentFormat.OpenXml.Spreadsheet.NumberingFormats numberingFormats1 = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormats() { Count = (UInt32Value)2U };
+            DocumentFormat.OpenXml.Spreadsheet.NumberingFormats numberingFormats1 = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormats() { Count = 2U };
             // Id 8 is a built-in format slot, and this entry overrides it with a euro layout that
             // shows negatives in red.
-            DocumentFormat.OpenXml.Spreadsheet.NumberingFormat numberingFormat1 = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = (UInt32Value)8U, FormatCode = "#,##0.00\\ \"€\";[Red]\\-#,##0.00\\ \"€\"" };
+            DocumentFormat.OpenXml.Spreadsheet.NumberingFormat numberingFormat1 = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 8U, FormatCode = "#,##0.00\\ \"€\";[Red]\\-#,##0.00\\ \"€\"" };
             // Custom number formats start at id 164; lower ids are reserved for built-in formats.
-            DocumentFormat.OpenXml.Spreadsheet.NumberingFormat numberingFormat2 = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = (UInt32Value)164U, FormatCode = "0.0%" };
+            DocumentFormat.OpenXml.Spreadsheet.NumberingFormat numberingFormat2 = new DocumentFormat.OpenXml.Spreadsheet.NumberingFormat() { NumberFormatId = 164U, FormatCode = "0.0%" };
             numberingFormats1.Append(numberingFormat1);
             numberingFormats1.Append(numberingFormat2);
 
@@ -123,19 +123,19 @@ namespace OpenXMLExcelExporter
             DocumentFormat.OpenXml.Spreadsheet.Fills fills1 = syteto_writeFills();
             DocumentFormat.OpenXml.Spreadsheet.Borders borders1 = syteto_writeBorders();
 
-            DocumentFormat.OpenXml.Spreadsheet.CellStyleFormats cellStyleFormats1 = new DocumentFormat.OpenXml.Spreadsheet.CellStyleFormats() { Count = (UInt32Value)1U };
+            DocumentFormat.OpenXml.Spreadsheet.CellStyleFormats cellStyleFormats1 = new DocumentFormat.OpenXml.Spreadsheet.CellStyleFormats() { Count = 1U };
             // The single base style points at entry 0 of each list, so every list needs at least
             // one entry.
-            DocumentFormat.OpenXml.Spreadsheet.CellFormat cellFormat1 = new DocumentFormat.OpenXml.Spreadsheet.CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U };
+            DocumentFormat.OpenXml.Spreadsheet.CellFormat cellFormat1 = new DocumentFormat.OpenXml.Spreadsheet.CellFormat() { NumberFormatId = 0U, FontId = 0U, FillId = 0U, BorderId = 0U };
             cellStyleFormats1.Append(cellFormat1);
 
             DocumentFormat.OpenXml.Spreadsheet.CellFormats cellFormats1 = syteto_writeCellFormats();
 
-            DocumentFormat.OpenXml.Spreadsheet.CellStyles cellStyles1 = new DocumentFormat.OpenXml.Spreadsheet.CellStyles() { Count = (UInt32Value)1U };
-            DocumentFormat.OpenXml.Spreadsheet.CellStyle cellStyle1 = new DocumentFormat.OpenXml.Spreadsheet.CellStyle() { Name = "Standard", FormatId = (UInt32Value)0U, BuiltinId = (UInt32Value)0U };
+            DocumentFormat.OpenXml.Spreadsheet.CellStyles cellStyles1 = new DocumentFormat.OpenXml.Spreadsheet.CellStyles() { Count = 1U };
+            DocumentFormat.OpenXml.Spreadsheet.CellStyle cellStyle1 = new DocumentFormat.OpenXml.Spreadsheet.CellStyle() { Name = "Standard", FormatId = 0U, BuiltinId = 0U };
             cellStyles1.Append(cellStyle1);
-            DocumentFormat.OpenXml.Spreadsheet.DifferentialFormats differentialFormats1 = new DocumentFormat.OpenXml.Spreadsheet.DifferentialFormats() { Count = (UInt32Value)0U };
-            DocumentFormat.OpenXml.Spreadsheet.TableStyles tableStyles1 = new DocumentFormat.OpenXml.Spreadsheet.TableStyles() { Count = (UInt32Value)0U, DefaultTableStyle = "TableStyleMedium9", DefaultPivotStyle = "PivotStyleLight16" };
+            DocumentFormat.OpenXml.Spreadsheet.DifferentialFormats differentialFormats1 = new DocumentFormat.OpenXml.Spreadsheet.DifferentialFormats() { Count = 0U };
+            DocumentFormat.OpenXml.Spreadsheet.TableStyles tableStyles1 = new DocumentFormat.OpenXml.Spreadsheet.TableStyles() { Count = 0U, DefaultTableStyle = "TableStyleMedium9", DefaultPivotStyle = "PivotStyleLight16" };
 
             // Stylesheet children must follow schema order, the same as the worksheet.
             stylesheet1.Append(numberingFormats1);

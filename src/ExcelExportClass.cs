@@ -117,7 +117,7 @@ namespace OpenXMLExcelExporter
 
             // Two entries make one heading pair: the label and the number of sheets that follow in
             // TitlesOfParts.
-            DocumentFormat.OpenXml.VariantTypes.VTVector vTVector1 = new DocumentFormat.OpenXml.VariantTypes.VTVector() { BaseType = DocumentFormat.OpenXml.VariantTypes.VectorBaseValues.Variant, Size = (UInt32Value)2U };
+            DocumentFormat.OpenXml.VariantTypes.VTVector vTVector1 = new DocumentFormat.OpenXml.VariantTypes.VTVector() { BaseType = DocumentFormat.OpenXml.VariantTypes.VectorBaseValues.Variant, Size = 2U };
 
             DocumentFormat.OpenXml.VariantTypes.Variant variant1 = new DocumentFormat.OpenXml.VariantTypes.Variant();
             DocumentFormat.OpenXml.VariantTypes.VTLPSTR vTLPSTR1 = new DocumentFormat.OpenXml.VariantTypes.VTLPSTR();
@@ -143,7 +143,7 @@ namespace OpenXMLExcelExporter
             DocumentFormat.OpenXml.ExtendedProperties.TitlesOfParts titlesOfParts1 = new DocumentFormat.OpenXml.ExtendedProperties.TitlesOfParts();
             // The vector size must equal the number of names appended below, so both use
             // sheetCount.
-            DocumentFormat.OpenXml.VariantTypes.VTVector vTVector2 = new DocumentFormat.OpenXml.VariantTypes.VTVector() { BaseType = DocumentFormat.OpenXml.VariantTypes.VectorBaseValues.Lpstr, Size = (UInt32Value)(uint)sheetCount };
+            DocumentFormat.OpenXml.VariantTypes.VTVector vTVector2 = new DocumentFormat.OpenXml.VariantTypes.VTVector() { BaseType = DocumentFormat.OpenXml.VariantTypes.VectorBaseValues.Lpstr, Size = (uint)sheetCount };
             for (int i = 0; i < sheetCount; i++)
             {
                 DocumentFormat.OpenXml.VariantTypes.VTLPSTR sheetNameLPSTR = new DocumentFormat.OpenXml.VariantTypes.VTLPSTR();
@@ -186,10 +186,10 @@ namespace OpenXMLExcelExporter
             DocumentFormat.OpenXml.Spreadsheet.Workbook workbook1 = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
             workbook1.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             DocumentFormat.OpenXml.Spreadsheet.FileVersion fileVersion1 = new DocumentFormat.OpenXml.Spreadsheet.FileVersion() { ApplicationName = "xl", LastEdited = "4", LowestEdited = "4", BuildVersion = "4506" };
-            DocumentFormat.OpenXml.Spreadsheet.WorkbookProperties workbookProperties1 = new DocumentFormat.OpenXml.Spreadsheet.WorkbookProperties() { DefaultThemeVersion = (UInt32Value)124226U };
+            DocumentFormat.OpenXml.Spreadsheet.WorkbookProperties workbookProperties1 = new DocumentFormat.OpenXml.Spreadsheet.WorkbookProperties() { DefaultThemeVersion = 124226U };
 
             DocumentFormat.OpenXml.Spreadsheet.BookViews bookViews1 = new DocumentFormat.OpenXml.Spreadsheet.BookViews();
-            DocumentFormat.OpenXml.Spreadsheet.WorkbookView workbookView1 = new DocumentFormat.OpenXml.Spreadsheet.WorkbookView() { XWindow = 360, YWindow = 90, WindowWidth = (UInt32Value)23715U, WindowHeight = (UInt32Value)11535U };
+            DocumentFormat.OpenXml.Spreadsheet.WorkbookView workbookView1 = new DocumentFormat.OpenXml.Spreadsheet.WorkbookView() { XWindow = 360, YWindow = 90, WindowWidth = 23715U, WindowHeight = 11535U };
 
             bookViews1.Append(workbookView1);
 
@@ -204,7 +204,7 @@ namespace OpenXMLExcelExporter
                 // Unnamed sheets get a numbered fallback name based on their 1-based position,
                 // e.g. the third sheet becomes "Tabelle3".
                 String sheetName = string.IsNullOrEmpty(sheet.Name) ? "Tabelle" + (i + 1).ToString() : sheet.Name;
-                DocumentFormat.OpenXml.Spreadsheet.Sheet s1 = new DocumentFormat.OpenXml.Spreadsheet.Sheet() { Name = sheetName, SheetId = (UInt32Value)(uint)(i + 1), Id = sheet.sheetID };
+                DocumentFormat.OpenXml.Spreadsheet.Sheet s1 = new DocumentFormat.OpenXml.Spreadsheet.Sheet() { Name = sheetName, SheetId = (uint)(i + 1), Id = sheet.sheetID };
                 sheets1.Append(s1);
             }
 
@@ -213,11 +213,11 @@ namespace OpenXMLExcelExporter
                 // The choice-list sheet always points at relationship "rId2", which is the
                 // worksheet part filled by GenerateWorksheetPart2Content. Its SheetId follows the
                 // user sheets: with 3 sheets it gets SheetId 4.
-                DocumentFormat.OpenXml.Spreadsheet.Sheet s1 = new DocumentFormat.OpenXml.Spreadsheet.Sheet() { Name = "Auswahllisten", SheetId = (UInt32Value)(uint)(doc.Sheets.Count + 1), Id = "rId2" };
+                DocumentFormat.OpenXml.Spreadsheet.Sheet s1 = new DocumentFormat.OpenXml.Spreadsheet.Sheet() { Name = "Auswahllisten", SheetId = (uint)(doc.Sheets.Count + 1), Id = "rId2" };
                 sheets1.Append(s1);
             }
 
-            DocumentFormat.OpenXml.Spreadsheet.CalculationProperties calculationProperties1 = new DocumentFormat.OpenXml.Spreadsheet.CalculationProperties() { CalculationId = (UInt32Value)125725U };
+            DocumentFormat.OpenXml.Spreadsheet.CalculationProperties calculationProperties1 = new DocumentFormat.OpenXml.Spreadsheet.CalculationProperties() { CalculationId = 125725U };
 
             workbook1.Append(fileVersion1);
             workbook1.Append(workbookProperties1);
@@ -236,10 +236,10 @@ namespace OpenXMLExcelExporter
             DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimension1 = new DocumentFormat.OpenXml.Spreadsheet.SheetDimension() { Reference = "A1" };
 
             DocumentFormat.OpenXml.Spreadsheet.SheetViews sheetViews1 = new DocumentFormat.OpenXml.Spreadsheet.SheetViews();
-            DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { WorkbookViewId = (UInt32Value)0U };
+            DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { WorkbookViewId = 0U };
 
             sheetViews1.Append(sheetView1);
-            DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties sheetFormatProperties1 = new DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties() { BaseColumnWidth = (UInt32Value)10U, DefaultRowHeight = 15D };
+            DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties sheetFormatProperties1 = new DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties() { BaseColumnWidth = 10U, DefaultRowHeight = 15D };
             DocumentFormat.OpenXml.Spreadsheet.SheetData sheetData1 = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
 
             DocumentFormat.OpenXml.Spreadsheet.PageMargins pageMargins1 = new DocumentFormat.OpenXml.Spreadsheet.PageMargins() { Left = 0.7D, Right = 0.7D, Top = 0.787401575D, Bottom = 0.787401575D, Header = 0.3D, Footer = 0.3D };
@@ -262,10 +262,10 @@ namespace OpenXMLExcelExporter
             DocumentFormat.OpenXml.Spreadsheet.SheetDimension sheetDimension1 = new DocumentFormat.OpenXml.Spreadsheet.SheetDimension() { Reference = "A1:A100000" };
 
             DocumentFormat.OpenXml.Spreadsheet.SheetViews sheetViews1 = new DocumentFormat.OpenXml.Spreadsheet.SheetViews();
-            DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { WorkbookViewId = (UInt32Value)0U };
+            DocumentFormat.OpenXml.Spreadsheet.SheetView sheetView1 = new DocumentFormat.OpenXml.Spreadsheet.SheetView() { WorkbookViewId = 0U };
 
             sheetViews1.Append(sheetView1);
-            DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties sheetFormatProperties1 = new DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties() { BaseColumnWidth = (UInt32Value)10U, DefaultRowHeight = 15D };
+            DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties sheetFormatProperties1 = new DocumentFormat.OpenXml.Spreadsheet.SheetFormatProperties() { BaseColumnWidth = 10U, DefaultRowHeight = 15D };
             DocumentFormat.OpenXml.Spreadsheet.SheetData sheetData1 = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
 
             DocumentFormat.OpenXml.Spreadsheet.PageMargins pageMargins1 = new DocumentFormat.OpenXml.Spreadsheet.PageMargins() { Left = 0.7D, Right = 0.7D, Top = 0.787401575D, Bottom = 0.787401575D, Header = 0.3D, Footer = 0.3D };
