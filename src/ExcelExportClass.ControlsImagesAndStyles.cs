@@ -286,10 +286,10 @@ namespace OpenXMLExcelExporter
 
 				Color back = Color.FromArgb(usedFills[i].Background);
 				// The colour is written as an ARGB hex string, so opaque red gives "FFFF0000".
-				string color2 = back.A.ToString("X2") + back.R.ToString("X2") + back.G.ToString("X2") + back.B.ToString("X2");
+				string rgb = back.A.ToString("X2") + back.R.ToString("X2") + back.G.ToString("X2") + back.B.ToString("X2");
 
-				var fgColor = new ForegroundColor() { Rgb = color2 };
-				var bgColor = new BackgroundColor() { Rgb = color2};
+				var fgColor = new ForegroundColor() { Rgb = rgb };
+				var bgColor = new BackgroundColor() { Rgb = rgb};
 
 				newpf.Append(fgColor);
 				newpf.Append(bgColor);
