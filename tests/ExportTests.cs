@@ -355,7 +355,7 @@ public class ExportTests
     }
 
     [Fact]
-    public void FileWithEveryJobIsValid()
+    public void FileWithEveryFeatureIsValid()
     {
         string image = Path.GetTempFileName();
         File.WriteAllBytes(image, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
